@@ -67,6 +67,7 @@ namespace TemplatesInstaller {
 				}
 			}
 			Users = users.ToArray();
+			logins = users.ConvertAll(u => u.Name).ToArray();
 			Doctors = doctors.ToArray();
 			DoctorCount = doctors.Count;
 		}
@@ -110,6 +111,12 @@ namespace TemplatesInstaller {
 			return fullName;
 		}
 	} // end class Doctor
+
+	public class User {
+		public string Name { get; set; }
+		public int DoctorIndex { get; set; }
+		public UserType UserType { get; set; }
+	} // end class User
 		
 	public enum UserType {Secretary = 0, Doctor = 1, Admin = 2};
 } // end namespace
