@@ -56,8 +56,7 @@ namespace TemplatesInstaller {
 						users.Add(u);
 						// se è un dottore aggiungi anche a doctors
 						if (u.UserType == UserType.Doctor) {							
-							Doctor doc = new Doctor(u.Name, u.DoctorIndex);
-							doctors.Add(doc);
+							doctors.Add(new Doctor(u.Name, u.DoctorIndex));
 						}
 					}
 					reader.Close();
